@@ -1,0 +1,88 @@
+using Microsoft.AspNetCore.Mvc;
+using DrariVan.Models;
+using DrariVan.Services;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace DrariVan.Controllers
+{
+    [Route("api/[controller]")]
+    [ApiController]
+    public class GoodsInController : ControllerBase
+    {
+        private readonly GoodsInService goodsinServices_;
+
+        public GoodsInController(GoodsInService goodsinServices)
+        {
+            goodsinServices_ = goodsinServices;
+        }
+
+        [HttpGet("FirstGoodsInOrders")]
+        public async Task<ActionResult<List<OrdersModels>>> FirstGoodsInOrders(string start, string length, string StartDate, string EndDate, string SearchText, string sortColumn, string sortColumnDirection, string customer_id)
+        {
+            List<OrdersModels> objResult = new List<OrdersModels>();
+            try
+            {
+                List<OrdersModels> l_Result = await goodsinServices_.FirstGoodsInOrders(start, length, StartDate, EndDate, SearchText, sortColumn, sortColumnDirection, customer_id);
+                objResult = l_Result;
+                return objResult;
+            }
+            catch (Exception)
+            {
+                return NotFound();
+            }
+
+        }
+
+        [HttpGet("GetGoodsIn")]
+        public async Task<ActionResult<List<GoodsInModels>>> GetGoodsIn(string start, string length, string Order_id, string sortColumn, string sortColumnDirection)
+        {
+            List<GoodsInModels> objResult = new List<GoodsInModels>();
+            try
+            {
+                List<GoodsInModels> l_Result = await goodsinServices_.GetGoodsInFromLoginProcessor(start, length, Order_id, sortColumn, sortColumnDirection);
+                objResult = l_Result;
+                return objResult;
+            }
+            catch (Exception)
+            {
+                return NotFound();
+            }
+
+        }
+
+        [HttpGet("GetOrdersHistory")]
+        public async Task<ActionResult<List<GoodsInModels>>> GetOrdersHistory(string start, string length, string Order_id, string Product_Id, string Order_Seq, string sortColumn, string sortColumnDirection)
+        {
+            List<GoodsInModels> objResult = new List<GoodsInModels>();
+            try
+            {
+                List<GoodsInModels> l_Result = await goodsinServices_.GetOrdersHistory(start, length, Order_id, Product_Id, Order_Seq, sortColumn, sortColumnDirection);
+                objResult = l_Result;
+                return objResult;
+            }
+            catch (Exception)
+            {
+                return NotFound();
+            }
+
+        }
+
+        [HttpGet("Uploadfiles")]
+        public ActionResult<List<SendEmailNotification>> Uploadfiles(string Type, string FilePath)
+        {
+            List<SendEmailNotification> Loutput = new List<SendEmailNotification>();
+            try
+            {
+                Loutput = goodsinServices_.Uploadfiles(Type, FilePath);
+                return Loutput;
+            }
+            catch (Exception)
+            {
+                return NotFound();
+            }
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DrariVan.Models
+{
+    public class tempClass
+    {
+        public string InputJson { get; set; }
+    }
+}
