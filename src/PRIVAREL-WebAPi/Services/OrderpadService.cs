@@ -231,7 +231,7 @@ namespace DrariVan.Services
                         {
                             string msales_order_id = Convert.ToString(dr["order_id"]);
 
-                            string webSite = "http://203.0.113.10/API/services/SOAP/orderNo_cascade.php?ORDER_NO=" + msales_order_id ?? "";
+                            string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + msales_order_id ?? "";
                             Uri siteUri = new Uri(webSite);
                             WebClient wc = new WebClient();
 

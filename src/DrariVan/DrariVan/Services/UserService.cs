@@ -48,7 +48,7 @@ namespace DrariVan.Services
                     cmd.Prepare();
                     cmd.CommandType = CommandType.Text;
                     MySqlDataReader myReader;
-                    myReader = await cmd.ExecuteReaderAsync();
+                    myReader = (MySqlDataReader)await cmd.ExecuteReaderAsync();
                     if (myReader.HasRows == true)
                     {
                         conn.Close();

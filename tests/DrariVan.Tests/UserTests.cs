@@ -1,0 +1,79 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+using DrariVan.Models;
+
+namespace DrariVan.Tests
+{
+    [Collection("api")]
+    public class UserTests
+    {
+        private readonly ApiFixture api;
+        private readonly string user, email, customer;
+
+        public UserTests(ApiFixture api)
+        {
+            this.api = api;
+            user = ApiFixture.NewId("u");
+            email = user + "@example.com";
+            customer = ApiFixture.NewId("C");
+            api.Customer(customer);
+            api.Exec("insert into `jaltavo-yshi-data`.yshid_client_users (yshidcu_user_id, yshidcu_password, yshidcu_email_id, yshidcu_yshich_id) values (@p0, PASSWORD('secret'), @p1, @p2)", user, email, customer);
+        }
+
+        private Task<UserModel> Login(string name, string password) =>
+            api.Client.GetFromJsonAsync<UserModel>($"api/User/UserLogin?Username={name}&Password={WebUtility.UrlEncode(password)}");
+
+        [Fact]
+        public async Task UserLogin_AnswersTheCustomerAndStampsTheLogin()
+        {
+            var result = await Login(user, "secret");
+
+            Assert.Equal(customer, result.customer_id);
+            Assert.Equal("Test Pharmacy", result.company_name);
+            Assert.Equal("login", api.Scalar("select yshidcu_last_changed_by from `jaltavo-yshi-data`.yshid_client_users where yshidcu_user_id = @p0", user));
+        }
+
+        [Fact]
+        public async Task UserLogin_WrongPasswordOrUnknownUser_AnswersNoCustomer()
+        {
+            Assert.Null((await Login(user, "wrong")).customer_id);
+            Assert.Null((await Login("nobody" + user, "secret")).customer_id);
+        }
+
+        [Fact]
+        public async Task ForgetPassword_SetsTheResetPasswordAndMailsIt()
+        {
+            var response = await api.Client.GetAsync($"api/User/ForgetPassword?username={user}&email={email}");
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal(customer, (await Login(user, "1234@abcd")).customer_id);
+            string mail = api.Mail(email);
+            Assert.Contains("Subject: PRIVAREL Forget Password", mail);
+            Assert.Contains("Your Reset Password is 1234@abcd.", mail);
+        }
+
+        [Fact]
+        public async Task ForgetPassword_UnknownUserOrEmail_IsNotFound()
+        {
+            var wrongEmail = await api.Client.GetAsync($"api/User/ForgetPassword?username={user}&email=other@example.com");
+            var wrongUser = await api.Client.GetAsync($"api/User/ForgetPassword?username=nobody{user}&email={email}");
+
+            Assert.Equal(HttpStatusCode.NotFound, wrongEmail.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, wrongUser.StatusCode);
+            Assert.Equal(customer, (await Login(user, "secret")).customer_id);
+        }
+
+        [Fact]
+        public async Task ResetPassword_ChangesThePasswordOfTheCustomersUserOnly()
+        {
+            var otherCustomer = await api.Client.GetAsync($"api/User/ResetPassword?Username={user}&Password=other&customer_id=X{customer}");
+            var response = await api.Client.GetAsync($"api/User/ResetPassword?Username={user}&Password=newsecret&customer_id={customer}");
+
+            Assert.Equal(HttpStatusCode.NotFound, otherCustomer.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal(customer, (await Login(user, "newsecret")).customer_id);
+            Assert.Null((await Login(user, "secret")).customer_id);
+        }
+    }
+}
