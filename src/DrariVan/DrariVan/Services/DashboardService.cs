@@ -36,22 +36,11 @@ namespace DrariVan.Services
                 CountQuery += " (select count(*) from `jaltavo-yshi-data`.yshio_out_stock_lines where yshiocl_customer_id = @customer_id) as OutOfStockLines " + SubmittedOrders;
                 CountQuery += " left join `jaltavo-yshi-data`.yshio_order_request_lines orl on orl.yshioorl_yshioor_seqno = orq.yshioor_seqno " + Submitted;
 
-                DataTable Countdt = new DataTable();
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                foreach (DataRow dr in (await CustomerRows(CountQuery, customer_id)).Rows)
                 {
-                    conn.Open();
-                    using (MySqlDataAdapter da = new MySqlDataAdapter(CountQuery, conn))
-                    {
-                        da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
-                        await da.FillAsync(Countdt);
-                    }
-                    foreach (DataRow dr in Countdt.Rows)
-                    {
-                        Result.OrderSubmitted = Convert.ToInt32(dr["OrderSubmitted"]);
-                        Result.ProductSubmitted = Convert.ToInt32(dr["ProductSubmitted"]);
-                        Result.OutOfStockLines = Convert.ToInt32(dr["OutOfStockLines"]);
-                    }
-                    conn.Close();
+                    Result.OrderSubmitted = Convert.ToInt32(dr["OrderSubmitted"]);
+                    Result.ProductSubmitted = Convert.ToInt32(dr["ProductSubmitted"]);
+                    Result.OutOfStockLines = Convert.ToInt32(dr["OutOfStockLines"]);
                 }
             }
             catch (Exception ex)
@@ -73,26 +62,15 @@ namespace DrariVan.Services
                 GraphQuery += " join `jaltavo-yshi-data`.yshid_product_headers ph on orl.yshioorl_yshiph_seqno = ph.yshiph_seqno " + Submitted;
                 GraphQuery += " and oo.yshiooo_created_date >= date_format(curdate() - interval 11 month, '%Y-%m-01') group by 1 order by 1 ";
 
-                DataTable Graphdt = new DataTable();
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                foreach (DataRow dr in (await CustomerRows(GraphQuery, customer_id)).Rows)
                 {
-                    conn.Open();
-                    using (MySqlDataAdapter da = new MySqlDataAdapter(GraphQuery, conn))
-                    {
-                        da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
-                        await da.FillAsync(Graphdt);
-                    }
-                    foreach (DataRow dr in Graphdt.Rows)
-                    {
-                        GraphModels graph = new GraphModels();
-                        graph.created_date = Convert.ToString(dr["created_date"]);
-                        graph.generic_product = Convert.ToInt32(dr["generic_product"]);
-                        graph.pi_product = Convert.ToInt32(dr["pi_product"]);
-                        graph.other_product = Convert.ToInt32(dr["other_product"]);
-                        graph.totalProduct = Convert.ToInt32(dr["totalProduct"]);
-                        GraphList.Add(graph);
-                    }
-                    conn.Close();
+                    GraphModels graph = new GraphModels();
+                    graph.created_date = Convert.ToString(dr["created_date"]);
+                    graph.generic_product = Convert.ToInt32(dr["generic_product"]);
+                    graph.pi_product = Convert.ToInt32(dr["pi_product"]);
+                    graph.other_product = Convert.ToInt32(dr["other_product"]);
+                    graph.totalProduct = Convert.ToInt32(dr["totalProduct"]);
+                    GraphList.Add(graph);
                 }
             }
             catch (Exception ex)
@@ -100,6 +78,22 @@ namespace DrariVan.Services
                 ErrorLog.LogErrorToLogFile(_env, "GetMonthlyAmchart()", ex.ToString());
             }
             return GraphList;
+        }
+
+        //Runs a query on the customer's rows
+        private async Task<DataTable> CustomerRows(string query, string customer_id)
+        {
+            DataTable dt = new DataTable();
+            using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+            {
+                conn.Open();
+                using (MySqlDataAdapter da = new MySqlDataAdapter(query, conn))
+                {
+                    da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
+                    await da.FillAsync(dt);
+                }
+            }
+            return dt;
         }
     }
 }
