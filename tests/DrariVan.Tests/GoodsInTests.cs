@@ -53,9 +53,11 @@ namespace DrariVan.Tests
 
             var byId = await Get<OrdersModels>(url + order + "B");
             var byStatus = await Get<OrdersModels>(url + "completed");
+            var neither = await Get<OrdersModels>(url + "zzz");
 
             Assert.Equal(order + "B", Assert.Single(byId).order_id);
             Assert.Equal(order + "A", Assert.Single(byStatus).order_id);
+            Assert.Empty(neither);
         }
 
         [Fact]
@@ -81,7 +83,7 @@ namespace DrariVan.Tests
         }
 
         [Fact]
-        public async Task GetOrdersHistory_ListsTheProductsRecordsThenTheOthersThanTheLine()
+        public async Task GetOrdersHistory_ListsTheLinesRecordThenTheProductsOthers()
         {
             api.Exec("insert into `lxmco-yshi-data`.yshio_order_output values (@p0, now(), 'Y')", order);
             api.Exec("insert into `lxmco-yshi-data`.product_view (product_id, product_description) values (@p0, 'Aspirin')", order + "P");
@@ -91,9 +93,9 @@ namespace DrariVan.Tests
 
             var lines = await Get<GoodsInModels>($"api/GoodsIn/GetOrdersHistory?start=0&length=10&Order_id={order}&Product_Id={order}P&Order_Seq={first}&sortColumn=order_id&sortColumnDirection=asc");
 
-            Assert.Equal(new[] { "SupA", "SupB", "SupB" }, lines.Select(l => l.supplier));
-            Assert.Equal(new[] { "Out of stock", "Completed", "Completed" }, lines.Select(l => l.status));
-            Assert.Equal(3, lines[0].recordsTotal);
+            Assert.Equal(new[] { "SupA", "SupB" }, lines.Select(l => l.supplier));
+            Assert.Equal(new[] { "Out of stock", "Completed" }, lines.Select(l => l.status));
+            Assert.Equal(2, lines[0].recordsTotal);
         }
 
         [Fact]

@@ -4,6 +4,9 @@ using System.Linq;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using DrariVan.Models;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace DrariVan.Tests
 {
@@ -37,21 +40,29 @@ namespace DrariVan.Tests
         {
             api.Order(client, order + "P", "P", DateTime.Now, ("PIP1", 3, "Generic"), ("PIP2", 7, "PI"));
             api.Order(client, order + "N", "N", DateTime.Now, ("PIP3", 5, "Generic"));
+            api.Order(client, order + "O", "P", DateTime.Now.AddDays(-10), ("PIP4", 1, "Generic"));
+            string days = $"StartDate={DateTime.Now.AddDays(-12):yyyy-MM-dd}&EndDate={DateTime.Now.AddDays(-8):yyyy-MM-dd}";
 
             var lines = await Get<List<OrdersModels>>($"BindPendingOrders?start=1&length=1&StartDate=&EndDate=&sortColumn=required_qty&sortColumnDirection=desc&customer_id={customer}");
+            var older = await Get<List<OrdersModels>>($"BindPendingOrders?start=0&length=10&{days}&sortColumn=order_id&sortColumnDirection=asc&customer_id={customer}");
 
             var line = Assert.Single(lines);
             Assert.Equal(("PIP1", "3", "Pending", "Product PIP1"), (line.pipcode, line.required_qty, line.order_status, line.product_description));
             Assert.Equal(2, line.recordsTotal);
+            Assert.Equal("PIP4", Assert.Single(older).pipcode);
         }
 
         [Fact]
-        public async Task UpdateOrderLine_SetsTheQuantity()
+        public async Task UpdateOrderLine_SetsTheQuantityOfTheCustomersLineOnly()
         {
             int line = api.Order(client, order, "P", DateTime.Now, ("PIP1", 3, "Generic"))[0];
+            string other = ApiFixture.NewId("C");
+            int othersLine = api.Order(api.Customer(other), order + "X", "P", DateTime.Now, ("PIP2", 4, "Generic"))[0];
 
             Assert.Equal(1, await Get<int>($"UpdateOrderLine?Seq_no={line}&Required_qty=9&customer_id={customer}"));
+            Assert.Equal(0, await Get<int>($"UpdateOrderLine?Seq_no={othersLine}&Required_qty=9&customer_id={customer}"));
             Assert.Equal(9, LineQty(line));
+            Assert.Equal(4, LineQty(othersLine));
         }
 
         [Fact]
@@ -78,11 +89,15 @@ namespace DrariVan.Tests
         }
 
         [Fact]
-        public async Task SubmitOrder_NothingPending_Answers0()
+        public async Task SubmitOrder_NothingPendingOrTheOrderingApiFailing_Answers0()
         {
             api.Order(client, order, "Y", DateTime.Now, ("PIP1", 3, "Generic"));
-
             Assert.Equal(0, await Get<int>($"SubmitOrder?customer_id={customer}"));
+
+            api.Order(client, order + "P", "P", DateTime.Now, ("PIP2", 3, "Generic"));
+            string missing = api.Services.GetRequiredService<IConfiguration>()["PHP_API:PHP_APIPath"] + "missing/";
+            using var failing = api.WithWebHostBuilder(b => b.UseSetting("PHP_API:PHP_APIPath", missing));
+            Assert.Equal(0, await failing.CreateClient().GetFromJsonAsync<int>($"api/Orderpad/SubmitOrder?customer_id={customer}"));
         }
 
         [Fact]

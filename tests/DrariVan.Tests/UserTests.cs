@@ -1,7 +1,10 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DrariVan.Models;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 
 namespace DrariVan.Tests
 {
@@ -32,6 +35,8 @@ namespace DrariVan.Tests
             Assert.Equal(customer, result.customer_id);
             Assert.Equal("Test Pharmacy", result.company_name);
             Assert.Equal("login", api.Scalar("select yshidcu_last_changed_by from `jaltavo-yshi-data`.yshid_client_users where yshidcu_user_id = @p0", user));
+            // the request lines, with the password in their URL, stay out of the server's log
+            Assert.False(api.Services.GetRequiredService<ILoggerFactory>().CreateLogger("Microsoft.AspNetCore.Hosting.Diagnostics").IsEnabled(LogLevel.Information));
         }
 
         [Fact]
@@ -42,15 +47,16 @@ namespace DrariVan.Tests
         }
 
         [Fact]
-        public async Task ForgetPassword_SetsTheResetPasswordAndMailsIt()
+        public async Task ForgetPassword_SetsANewPasswordAndMailsIt()
         {
             var response = await api.Client.GetAsync($"api/User/ForgetPassword?username={user}&email={email}");
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Equal(customer, (await Login(user, "1234@abcd")).customer_id);
             string mail = api.Mail(email);
             Assert.Contains("Subject: PRIVAREL Forget Password", mail);
-            Assert.Contains("Your Reset Password is 1234@abcd.", mail);
+            string password = Regex.Match(mail, @"Your Reset Password is (\w+)\.").Groups[1].Value;
+            Assert.Equal(customer, (await Login(user, password)).customer_id);
+            Assert.Null((await Login(user, "1234@abcd")).customer_id);
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace DrariVan.Services
                     PendingOrdersselectQuery += " `jaltavo-yshi-data`.yshid_client_headers ch,`jaltavo-yshi-data`.yshio_order_request_lines orl, `jaltavo-yshi-data`.yshid_product_headers ph ";
                     PendingOrdersselectQuery += " where orc.yshioorc_yshioor_seqno = orq.yshioor_seqno and orl.yshioorl_yshiph_seqno = ph.yshiph_seqno ";
                     PendingOrdersselectQuery += " and orl.yshioorl_yshioor_seqno = orq.yshioor_seqno and orc.yshioorc_yshich_seqno = ch.yshich_seqno ";
-                    PendingOrdersselectQuery += " and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id and oo.yshiooo_output_sent = 'P' order by oo.yshiooo_created_date desc ";
+                    PendingOrdersselectQuery += " and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id and oo.yshiooo_output_sent = 'P' and date(oo.yshiooo_created_date) >= @Start and date(oo.yshiooo_created_date) <= @End order by oo.yshiooo_created_date desc ";
 
                     DataTable PendingOrdersdt = new DataTable();
                     using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
@@ -78,6 +78,8 @@ namespace DrariVan.Services
                         using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
                         {
                             da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
+                            da.SelectCommand.Parameters.AddWithValue("@Start", Start);
+                            da.SelectCommand.Parameters.AddWithValue("@End", End);
                             await da.FillAsync(PendingOrdersdt);
                         }
                         int cnt = PendingOrdersdt.Rows.Count;
@@ -111,11 +113,13 @@ namespace DrariVan.Services
                 {
                     connection.Open();
                     string deleteorderlineQuery = " update `jaltavo-yshi-data`.yshio_order_request_lines set yshioorl_quantity = " + Convert.ToInt32(required_qty) + " where yshioorl_seqno = @seq_no ";
+                    deleteorderlineQuery += " and yshioorl_yshioor_seqno in (select yshioorc_yshioor_seqno from `jaltavo-yshi-data`.yshio_order_request_clients, `jaltavo-yshi-data`.yshid_client_headers where yshioorc_yshich_seqno = yshich_seqno and yshich_id = @customer_id) ";
                     MySqlCommand command1 = new MySqlCommand();
                     command1.Connection = connection;
                     command1.CommandType = CommandType.Text;
                     command1.CommandText = deleteorderlineQuery;
                     command1.Parameters.AddWithValue("@seq_no", seq_no);
+                    command1.Parameters.AddWithValue("@customer_id", customer_id);
                     i = command1.ExecuteNonQuery();
                     connection.Close();
                 }
@@ -220,7 +224,7 @@ namespace DrariVan.Services
                     using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
                     {
                         da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
-                        da.FillAsync(PendingOrdersdt);
+                        da.Fill(PendingOrdersdt);
                     }
                     int cnt = PendingOrdersdt.Rows.Count;
                     if (cnt > 0)
@@ -235,7 +239,7 @@ namespace DrariVan.Services
                             Uri siteUri = new Uri(webSite);
                             WebClient wc = new WebClient();
 
-                            var r = wc.DownloadStringTaskAsync(siteUri);
+                            var r = wc.DownloadString(siteUri);
                             if (r != null)
                             {
                                 submitOrder = 1; // Order submitted successfuly!!

@@ -109,7 +109,7 @@ namespace DrariVan.Services
                     Query1 += " select oo.yshiooo_yshioor_id as 'order_id', oo.yshiooo_created_date as 'order_date',if(oo.yshiooo_output_sent = 'Y', 'Completed', if(oo.yshiooo_output_sent = 'N', 'Processing', 'Pending')) as 'order_status' ";
                     Query1 += " from `lxmco-yshi-data`.yshio_order_output oo, `lxmco-yshi-data`.yshio_order_requests orq,`lxmco-yshi-data`.yshio_order_request_clients orc, `lxmco-yshi-data`.yshid_client_headers ch ";
                     Query1 += " where orc.yshioorc_yshioor_seqno = orq.yshioor_seqno and orc.yshioorc_yshich_seqno = ch.yshich_seqno and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id ";
-                    Query1 += " and date(oo.yshiooo_created_date) >= @dateFrom and date(oo.yshiooo_created_date) <= @dateTo and oo.yshiooo_output_sent like concat('%', @OrderStatus, '%')  order by oo.yshiooo_created_date desc ";
+                    Query1 += " and date(oo.yshiooo_created_date) >= @dateFrom and date(oo.yshiooo_created_date) <= @dateTo and oo.yshiooo_output_sent = @OrderStatus  order by oo.yshiooo_created_date desc ";
                     DataTable node1dt = new DataTable();
                     using (MySqlConnection node1 = new MySqlConnection(LoginProcessorNode))
                     {
@@ -355,7 +355,7 @@ namespace DrariVan.Services
                     Query += " orv.qty_confirmed, if(oo.yshiooo_output_sent = 'Y', 'Completed', 'Processing') as 'status', ";
                     Query += " orv.supplier, orv.rsp_message from `lxmco-node-ops-data`.order_records_view orv,`lxmco-yshi-data`.product_view pv,  ";
                     Query += " `lxmco-yshi-data`.yshio_order_output oo where orv.order_id = @order_id and pv.product_id = orv.product_id and ";
-                    Query += " oo.yshiooo_yshioor_id = orv.order_id and orv.product_id = @product_Id order by orv.orr_seqno ";
+                    Query += " oo.yshiooo_yshioor_id = orv.order_id and orv.product_id = @product_Id and orv.orr_seqno = @order_Seq order by orv.orr_seqno ";
 
                     Query2 += " select orv.order_id, orv.created_date, orv.alias, pv.product_description, orv.qty_requested, orv.qty_confirmed, ";
                     Query2 += " if(oo.yshiooo_output_sent = 'Y', 'Completed', 'Processing') as 'status',orv.supplier, orv.rsp_message from `lxmco-node-ops-data`.order_records_view orv, ";
@@ -372,6 +372,7 @@ namespace DrariVan.Services
                         {
                             da.SelectCommand.Parameters.AddWithValue("@order_id", order_id);
                             da.SelectCommand.Parameters.AddWithValue("@product_Id", product_Id);
+                            da.SelectCommand.Parameters.AddWithValue("@order_Seq", order_Seq);
                             DataTable dt1 = new DataTable();
                             dt1.TableName = "Unfulfill";
                             await da.FillAsync(dt1);

@@ -112,8 +112,9 @@ namespace DrariVan.Services
             {
                 using (MySqlConnection conn = new MySqlConnection(LoginProcessor))
                 {
+                    string newPassword = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(6));
                     string strcommand = string.Empty;
-                    strcommand += "update `jaltavo-yshi-data`.yshid_client_users set yshidcu_password = PASSWORD('1234@abcd')";
+                    strcommand += "update `jaltavo-yshi-data`.yshid_client_users set yshidcu_password = PASSWORD(@newPassword)";
 
                     strcommand = strcommand + " where yshidcu_user_id =@username and yshidcu_email_id=@email";
                     conn.Open();
@@ -122,13 +123,14 @@ namespace DrariVan.Services
                     cmd.CommandText = strcommand;
                     cmd.Parameters.AddWithValue("@username", username);
                     cmd.Parameters.AddWithValue("@email", email);
+                    cmd.Parameters.AddWithValue("@newPassword", newPassword);
                     cmd.Prepare();
                     cmd.CommandType = CommandType.Text;
                     int result = 0;
                     result = await cmd.ExecuteNonQueryAsync();
                     if (result > 0)
                     {
-                        email_password("1234@abcd", email);
+                        email_password(newPassword, email);
                         return true;
                     }
                     else
@@ -199,7 +201,7 @@ namespace DrariVan.Services
                 System.Text.StringBuilder sbMessage = new System.Text.StringBuilder();
                 sbMessage.AppendLine("<pre>Dear Team,");
                 sbMessage.AppendLine(" ");
-                sbMessage.AppendLine("Your Reset Password is 1234@abcd.");
+                sbMessage.AppendLine("Your Reset Password is " + Password + ".");
                 sbMessage.AppendLine(" ");
                 sbMessage.AppendLine("-- ");
                 sbMessage.AppendLine("Thanks,");
