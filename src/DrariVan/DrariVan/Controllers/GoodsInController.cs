@@ -41,7 +41,7 @@ namespace DrariVan.Controllers
             List<GoodsInModels> objResult = new List<GoodsInModels>();
             try
             {
-                List<GoodsInModels> l_Result = await goodsinServices_.GetGoodsInFromLoginProcessor(start, length, Order_id, sortColumn, sortColumnDirection);
+                List<GoodsInModels> l_Result = await goodsinServices_.GetGoodsInFromLogicProcessor(start, length, Order_id, sortColumn, sortColumnDirection);
                 objResult = l_Result;
                 return objResult;
             }

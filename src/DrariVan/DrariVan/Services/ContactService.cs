@@ -14,7 +14,7 @@ namespace DrariVan.Services
     public class ContactService
     {
         private readonly IHostingEnvironment _env;
-        public static string LoginProcessorNode;
+        public static string LogicProcessorNode;
         public static string EmailFrom;
         public static string E_Username;
         public static string E_Password;
@@ -24,7 +24,7 @@ namespace DrariVan.Services
         public ContactService(IHostingEnvironment env, IOptions<ConnectionStringModels> connection, IOptions<Email_ConfigurationModels> Email_Config)
         {
             _env = env;
-            LoginProcessorNode = connection.Value.LogicProcessorNode;
+            LogicProcessorNode = connection.Value.LogicProcessorNode;
             EmailFrom = Email_Config.Value.EmailFrom;
             E_Username = Email_Config.Value.Username;
             E_Password = Email_Config.Value.Password;
@@ -40,7 +40,7 @@ namespace DrariVan.Services
             try
             {
                 string email = string.Empty;
-                using (MySqlConnection node = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection node = new MySqlConnection(LogicProcessorNode))
                 {
                     node.Open();
                     string query = "select yshice_email_address as email from `lxmco-yshi-data`.yshid_category_email where yshice_category=@type ";

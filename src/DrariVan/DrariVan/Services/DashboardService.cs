@@ -12,7 +12,7 @@ namespace DrariVan.Services
     public class DashboardService
     {
         private readonly IHostingEnvironment _env;
-        public static string LoginProcessorNode;
+        public static string LogicProcessorNode;
 
         //The customer's orders that are no longer pending, with their order lines
         private const string SubmittedOrders = " from `jaltavo-yshi-data`.yshio_order_output oo join `jaltavo-yshi-data`.yshio_order_requests orq on orq.yshioor_id = oo.yshiooo_yshioor_id "
@@ -23,7 +23,7 @@ namespace DrariVan.Services
         public DashboardService(IHostingEnvironment env, IOptions<ConnectionStringModels> connection)
         {
             _env = env;
-            LoginProcessorNode = connection.Value.LogicProcessorNode;
+            LogicProcessorNode = connection.Value.LogicProcessorNode;
         }
 
         public async Task<DashboardCount> CountTotalRecord(string customer_id)
@@ -84,7 +84,7 @@ namespace DrariVan.Services
         private async Task<DataTable> CustomerRows(string query, string customer_id)
         {
             DataTable dt = new DataTable();
-            using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+            using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
             {
                 conn.Open();
                 using (MySqlDataAdapter da = new MySqlDataAdapter(query, conn))

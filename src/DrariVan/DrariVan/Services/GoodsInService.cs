@@ -16,7 +16,7 @@ namespace DrariVan.Services
     public class GoodsInService
     {
         private readonly IHostingEnvironment _env;
-        public static string LoginProcessorNode;
+        public static string LogicProcessorNode;
         public static string EmailFrom;
         public static string E_Username;
         public static string E_Password;
@@ -26,7 +26,7 @@ namespace DrariVan.Services
         public GoodsInService(IHostingEnvironment env, IOptions<ConnectionStringModels> connection, IOptions<Email_ConfigurationModels> Email_Config)
         {
             _env = env;
-            LoginProcessorNode = connection.Value.LogicProcessorNode;
+            LogicProcessorNode = connection.Value.LogicProcessorNode;
             EmailFrom = Email_Config.Value.EmailFrom;
             E_Username = Email_Config.Value.Username;
             E_Password = Email_Config.Value.Password;
@@ -71,7 +71,7 @@ namespace DrariVan.Services
                     Query += " and date(oo.yshiooo_created_date) >= @dateFrom and date(oo.yshiooo_created_date) <= @dateTo and oo.yshiooo_yshioor_id like concat('%', @SearchText, '%')  order by oo.yshiooo_created_date desc ";
 
                     DataTable node1dt = new DataTable();
-                    using (MySqlConnection node1 = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection node1 = new MySqlConnection(LogicProcessorNode))
                     {
                         node1.Open();
                         MySqlDataAdapter da;
@@ -111,7 +111,7 @@ namespace DrariVan.Services
                     Query1 += " where orc.yshioorc_yshioor_seqno = orq.yshioor_seqno and orc.yshioorc_yshich_seqno = ch.yshich_seqno and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id ";
                     Query1 += " and date(oo.yshiooo_created_date) >= @dateFrom and date(oo.yshiooo_created_date) <= @dateTo and oo.yshiooo_output_sent = @OrderStatus  order by oo.yshiooo_created_date desc ";
                     DataTable node1dt = new DataTable();
-                    using (MySqlConnection node1 = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection node1 = new MySqlConnection(LogicProcessorNode))
                     {
                         node1.Open();
                         MySqlDataAdapter da;
@@ -143,7 +143,7 @@ namespace DrariVan.Services
                     query += " and date(oo.yshiooo_created_date) >= @dateFrom and date(oo.yshiooo_created_date) <= @dateTo order by oo.yshiooo_created_date desc ";
 
                     DataTable node1dt = new DataTable();
-                    using (MySqlConnection node1 = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection node1 = new MySqlConnection(LogicProcessorNode))
                     {
                         node1.Open();
                         MySqlDataAdapter da;
@@ -178,7 +178,7 @@ namespace DrariVan.Services
         }
 
         //Get list of Goods in orders frm LinK
-        public async Task<List<GoodsInModels>> GetGoodsInFromLoginProcessor(string start, string length, string Order_id, string sortColumn, string sortColumnDirection)
+        public async Task<List<GoodsInModels>> GetGoodsInFromLogicProcessor(string start, string length, string Order_id, string sortColumn, string sortColumnDirection)
         {
             if (sortColumn == "orderflag" || sortColumn == null)
             {
@@ -229,7 +229,7 @@ namespace DrariVan.Services
                     Query3 += "  oo.yshiooo_yshioor_id = orv.order_id and orv.supplier = 'Block' and pv.product_seqno = orlv.orl_ph_seqno ";
                     Query3 += " and orv.order_id = orqv.orq_id and orqv.orq_seqno = orlv.orl_orq_seqno order by pv.product_description ";
 
-                    using (MySqlConnection node = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection node = new MySqlConnection(LogicProcessorNode))
                     {
                         node.Open();
                         FinalDT.TableName = "FinalDT";
@@ -362,7 +362,7 @@ namespace DrariVan.Services
                     Query2 += " `lxmco-yshi-data`.product_view pv, `lxmco-yshi-data`.yshio_order_output oo where orv.order_id = @order_id and pv.product_id = orv.product_id and ";
                     Query2 += " oo.yshiooo_yshioor_id = orv.order_id and orv.product_id = @product_Id and orv.orr_seqno <> @order_Seq order by orv.orr_seqno ";
 
-                    using (MySqlConnection node = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection node = new MySqlConnection(LogicProcessorNode))
                     {
                         node.Open();
                         FinalDT.TableName = "FinalDT";
@@ -443,7 +443,7 @@ namespace DrariVan.Services
                 string usersList = string.Empty;
                 string email = string.Empty;
                 string fname = string.Empty;
-                using (MySqlConnection node = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection node = new MySqlConnection(LogicProcessorNode))
                 {
                     node.Open();
                     string query = string.Empty;

@@ -16,12 +16,12 @@ namespace DrariVan.Services
     public class OrderpadService
     {
         private readonly IHostingEnvironment _env;
-        public static string LoginProcessorNode;
+        public static string LogicProcessorNode;
         public static string APIString;
         public OrderpadService(IHostingEnvironment env, IOptions<ConnectionStringModels> connection, IOptions<PHP_API> config)
         {
             _env = env;
-            LoginProcessorNode = connection.Value.LogicProcessorNode;
+            LogicProcessorNode = connection.Value.LogicProcessorNode;
             APIString = config.Value.PHP_APIPath;
         }
 
@@ -72,7 +72,7 @@ namespace DrariVan.Services
                     PendingOrdersselectQuery += " and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id and oo.yshiooo_output_sent = 'P' and date(oo.yshiooo_created_date) >= @Start and date(oo.yshiooo_created_date) <= @End order by oo.yshiooo_created_date desc ";
 
                     DataTable PendingOrdersdt = new DataTable();
-                    using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                     {
                         conn.Open();
                         using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
@@ -109,7 +109,7 @@ namespace DrariVan.Services
             int i = 0;
             try
             {
-                using (MySqlConnection connection = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
                     string deleteorderlineQuery = " update `jaltavo-yshi-data`.yshio_order_request_lines set yshioorl_quantity = " + Convert.ToInt32(required_qty) + " where yshioorl_seqno = @seq_no ";
@@ -136,7 +136,7 @@ namespace DrariVan.Services
             int i = 0;
             try
             {
-                using (MySqlConnection connection = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
                     string deleteorderlineQuery = "delete from `jaltavo-yshi-data`.yshio_order_request_lines where yshioorl_seqno = @seq_no";
@@ -218,7 +218,7 @@ namespace DrariVan.Services
                 PendingOrdersselectQuery += " and orq.yshioor_id = oo.yshiooo_yshioor_id and ch.yshich_id = @customer_id and oo.yshiooo_output_sent = 'P' order by oo.yshiooo_created_date desc ";
 
                 DataTable PendingOrdersdt = new DataTable();
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                 {
                     conn.Open();
                     using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
@@ -275,7 +275,7 @@ namespace DrariVan.Services
                     PendingOrdersselectQuery += " yshiocl_qty_received as qty_received, 'Completed' as status from `jaltavo-yshi-data`.yshio_out_stock_lines where yshiocl_customer_id = @customer_id order by yshiocl_created_date desc ";
 
                     DataTable OutofStockOrdersdt = new DataTable();
-                    using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                     {
                         conn.Open();
                         using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
@@ -356,7 +356,7 @@ namespace DrariVan.Services
             int i = 0;
             try
             {
-                using (MySqlConnection connection = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
                     string deleteorderlineQuery = "delete from `jaltavo-yshi-data`.yshio_out_stock_lines where yshiocl_customer_id = @customer_id and yshiocl_alias = @alias";
@@ -382,7 +382,7 @@ namespace DrariVan.Services
             int i = 0;
             try
             {
-                using (MySqlConnection connection = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
                     string deleteorderlineQuery = " update `jaltavo-yshi-data`.yshio_out_stock_lines set yshiocl_qty_requested = " + Convert.ToInt32(required_qty) + " where yshiocl_customer_id = @customer_id and yshiocl_alias = @alias ";
@@ -410,7 +410,7 @@ namespace DrariVan.Services
 
             try
             {
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                 {
                     conn.Open();                  
 
@@ -526,7 +526,7 @@ namespace DrariVan.Services
                     PendingOrdersselectQuery += " orr_supplier = 'Block' and orr_qty_confirmed > 0 and orr_customer_id = @customer_id order by yshiobl_created_date desc ";
 
                     DataTable PendingOrdersdt = new DataTable();
-                    using (MySqlConnection conn = new MySqlConnection(LoginProcessorNode))
+                    using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                     {
                         conn.Open();
                         using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))

@@ -14,13 +14,13 @@ namespace DrariVan.Services
     public class UserService
     {
         private readonly IHostingEnvironment _env;
-        public static string LoginProcessor;
+        public static string LogicProcessorNode;
         public static string EmailFrom, E_Username, E_Password, E_Host, E_Port;
 
         public UserService(IHostingEnvironment env,IOptions<ConnectionStringModels> connection,IOptions<Email_ConfigurationModels> Email_Config)
         {
             _env = env;
-            LoginProcessor = connection.Value.LogicProcessorNode;
+            LogicProcessorNode = connection.Value.LogicProcessorNode;
             EmailFrom = Email_Config.Value.EmailFrom;
             E_Username = Email_Config.Value.Username;
             E_Password = Email_Config.Value.Password;
@@ -34,7 +34,7 @@ namespace DrariVan.Services
             try
             {
 
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessor))
+                using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                 {
                     conn.Open();
                     string strcommand = string.Empty;
@@ -110,7 +110,7 @@ namespace DrariVan.Services
         {
             try
             {
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessor))
+                using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                 {
                     string newPassword = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(6));
                     string strcommand = string.Empty;
@@ -151,7 +151,7 @@ namespace DrariVan.Services
         {
             try
             {
-                using (MySqlConnection conn = new MySqlConnection(LoginProcessor))
+                using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                 {
                     string strcommand = string.Empty;
                     strcommand = strcommand + "update `jaltavo-yshi-data`.yshid_client_users set yshidcu_password = PASSWORD(@Password)";
