@@ -172,7 +172,7 @@ namespace DrariVan.Services
             }
             catch (Exception ex)
             {
-                ErrorLog.LogErrorToLogFile(_env, "GetGoodsIn()", ex.ToString());
+                ErrorLog.LogErrorToLogFile(_env, "FirstGoodsInOrders()", ex.ToString());
             }
             return goodsin;
         }
@@ -588,7 +588,7 @@ namespace DrariVan.Services
             }
             catch (Exception ex)
             {
-                ErrorLog.LogErrorToLogFile(_env, "ConvertDataTabletoList()", ex.ToString());
+                ErrorLog.LogErrorToLogFile(_env, "ConvertDataTabletoListHistory()", ex.ToString());
                 throw (ex);
             }
             return item;
@@ -692,7 +692,7 @@ namespace DrariVan.Services
             }
             catch (Exception ex)
             {
-                ErrorLog.LogErrorToLogFile(_env, "GetGoodsIn()", ex.ToString());
+                ErrorLog.LogErrorToLogFile(_env, "GetOrdersDt2List()", ex.ToString());
                 throw (ex);
             }
             return dmList;

@@ -345,7 +345,7 @@ namespace DrariVan.Services
             }
             catch (Exception ex)
             {
-                ErrorLog.LogErrorToLogFile(_env, "Orderpad_GetOrdersDt2List()", ex.ToString());
+                ErrorLog.LogErrorToLogFile(_env, "Orderpad_GetOutofStockOrdersDt2List()", ex.ToString());
                 throw ex;
             }
             return Orderlist;

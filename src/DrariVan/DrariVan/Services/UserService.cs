@@ -141,7 +141,7 @@ namespace DrariVan.Services
             }
             catch (Exception ex)
             {
-                ErrorLog.LogErrorToLogFile(_env, "ResetPassword()", ex.ToString());
+                ErrorLog.LogErrorToLogFile(_env, "ForgetPassword()", ex.ToString());
                 throw ex;
             }
 
