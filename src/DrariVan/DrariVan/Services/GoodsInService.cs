@@ -42,7 +42,7 @@ namespace DrariVan.Services
                 sortColumn = "";
             }
             int rows = Convert.ToInt32(length);
-            int s = 0;
+            int totalRecords = 0;
             int skip = Convert.ToInt32(start);
             List<OrdersModels> goodsin = new List<OrdersModels>();
             DateTime dateStart = new DateTime();
@@ -61,7 +61,7 @@ namespace DrariVan.Services
             string dateTo = dateEnd.ToString("yyyy-MM-dd");
             try
             {
-                int dt = 0;
+                int searched = 0;
                 if (goodsin.Count == 0 && !String.IsNullOrEmpty(SearchText))
                 {
                     string Query = string.Empty;
@@ -83,7 +83,7 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@SearchText", SearchText);
                             await da.FillAsync(node1dt);
                             int count = node1dt.Rows.Count;
-                            s = count;
+                            totalRecords = count;
                             if (count > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
@@ -91,7 +91,7 @@ namespace DrariVan.Services
                         }
                         node1.Close();
                     }
-                    dt = 1;
+                    searched = 1;
 
                 }
                 if (goodsin.Count == 0 && !String.IsNullOrEmpty(SearchText))
@@ -123,7 +123,7 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@OrderStatus", OrderStatus);
                             await da.FillAsync(node1dt);
                             int count = node1dt.Rows.Count;
-                            s = count;
+                            totalRecords = count;
                             if (count > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
@@ -131,10 +131,10 @@ namespace DrariVan.Services
                         }
                         node1.Close();
                     }
-                    dt = 1;
+                    searched = 1;
                 }
 
-                if (goodsin.Count == 0 && String.IsNullOrEmpty(SearchText) && dt == 0)
+                if (goodsin.Count == 0 && String.IsNullOrEmpty(SearchText) && searched == 0)
                 {
                     string query = string.Empty;
                     query += " select oo.yshiooo_yshioor_id as 'order_id', oo.yshiooo_created_date as 'order_date', if(oo.yshiooo_output_sent = 'Y', 'Completed', if(oo.yshiooo_output_sent = 'N', 'Processing', 'Pending')) as 'order_status' ";
@@ -154,7 +154,7 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@dateTo", dateTo);
                             await da.FillAsync(node1dt);
                             int count = node1dt.Rows.Count;
-                            s = count;
+                            totalRecords = count;
                             if (count > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
@@ -166,8 +166,8 @@ namespace DrariVan.Services
 
                 if (goodsin.Count > 0)
                 {
-                    goodsin[0].recordsTotal = s;
-                    goodsin[0].recordsFiltered = s;
+                    goodsin[0].recordsTotal = totalRecords;
+                    goodsin[0].recordsFiltered = totalRecords;
                 }
             }
             catch (Exception ex)
@@ -192,7 +192,7 @@ namespace DrariVan.Services
             List<GoodsInModels> goodsin = new List<GoodsInModels>();
             try
             {
-                DataTable s = new DataTable();
+                DataTable page = new DataTable();
                 if (goodsin.Count == 0)
                 {
                     string Query = string.Empty;
@@ -296,28 +296,28 @@ namespace DrariVan.Services
                         node.Close();
                     }
                 }
-                s = new DataTable();
+                page = new DataTable();
                 if (sortColumn != "")
                 {
                     if (sortColumnDirection == "asc")
                     {
                         FinalDT.DefaultView.Sort = sortColumn + " asc";
                         FinalDT = FinalDT.DefaultView.ToTable();
-                        s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                        page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
                     }
                     else
                     {
                         FinalDT.DefaultView.Sort = sortColumn + " desc";
                         FinalDT = FinalDT.DefaultView.ToTable();
-                        s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                        page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
                     }
                 }
                 else
                 {
-                    s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                    page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
 
                 }
-                goodsin = ConvertDataTabletoList(s);
+                goodsin = ConvertDataTabletoList(page);
                 if (goodsin.Count > 0)
                 {
                     goodsin[0].recordsTotal = totalRecords;
@@ -346,7 +346,7 @@ namespace DrariVan.Services
             List<GoodsInModels> goodsin = new List<GoodsInModels>();
             try
             {
-                DataTable s = new DataTable();
+                DataTable page = new DataTable();
                 if (goodsin.Count == 0)
                 {
                     string Query = string.Empty;
@@ -399,27 +399,27 @@ namespace DrariVan.Services
                         node.Close();
                     }
                 }
-                s = new DataTable();
+                page = new DataTable();
                 if (sortColumn != "")
                 {
                     if (sortColumnDirection == "asc")
                     {
                         FinalDT.DefaultView.Sort = sortColumn + " asc";
                         FinalDT = FinalDT.DefaultView.ToTable();
-                        s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                        page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
                     }
                     else
                     {
                         FinalDT.DefaultView.Sort = sortColumn + " desc";
                         FinalDT = FinalDT.DefaultView.ToTable();
-                        s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                        page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
                     }
                 }
                 else
                 {
-                    s = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
+                    page = FinalDT.AsEnumerable().Skip(skip).Take(rows).CopyToDataTable();
                 }
-                goodsin = ConvertDataTabletoListHistory(s);
+                goodsin = ConvertDataTabletoListHistory(page);
                 if (goodsin.Count > 0)
                 {
                     goodsin[0].recordsTotal = totalRecords;

@@ -32,7 +32,7 @@ namespace DrariVan.Services
                 sortColumn = "";
             }
             int rows = Convert.ToInt32(length);
-            int s = 0;
+            int totalRecords = 0;
             int skip = Convert.ToInt32(start);
             List<OrdersModels> PendingOrdersList = new List<OrdersModels>();
             DateTime dtStart = new DateTime();
@@ -83,7 +83,7 @@ namespace DrariVan.Services
                             await da.FillAsync(PendingOrdersdt);
                         }
                         int cnt = PendingOrdersdt.Rows.Count;
-                        s = cnt;
+                        totalRecords = cnt;
                         if (cnt > 0)
                         {
                             PendingOrdersList = GetOrdersDt2List(PendingOrdersdt, skip, rows, sortColumn, sortColumnDirection);
@@ -93,8 +93,8 @@ namespace DrariVan.Services
                 }
                 if (PendingOrdersList.Count > 0)
                 {
-                    PendingOrdersList[0].recordsTotal = s;
-                    PendingOrdersList[0].recordsFiltered = s;
+                    PendingOrdersList[0].recordsTotal = totalRecords;
+                    PendingOrdersList[0].recordsFiltered = totalRecords;
                 }
             }
             catch (Exception ex)
@@ -112,12 +112,12 @@ namespace DrariVan.Services
                 using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
-                    string deleteorderlineQuery = " update `jaltavo-yshi-data`.yshio_order_request_lines set yshioorl_quantity = " + Convert.ToInt32(required_qty) + " where yshioorl_seqno = @seq_no ";
-                    deleteorderlineQuery += " and yshioorl_yshioor_seqno in (select yshioorc_yshioor_seqno from `jaltavo-yshi-data`.yshio_order_request_clients, `jaltavo-yshi-data`.yshid_client_headers where yshioorc_yshich_seqno = yshich_seqno and yshich_id = @customer_id) ";
+                    string updateorderlineQuery = " update `jaltavo-yshi-data`.yshio_order_request_lines set yshioorl_quantity = " + Convert.ToInt32(required_qty) + " where yshioorl_seqno = @seq_no ";
+                    updateorderlineQuery += " and yshioorl_yshioor_seqno in (select yshioorc_yshioor_seqno from `jaltavo-yshi-data`.yshio_order_request_clients, `jaltavo-yshi-data`.yshid_client_headers where yshioorc_yshich_seqno = yshich_seqno and yshich_id = @customer_id) ";
                     MySqlCommand command1 = new MySqlCommand();
                     command1.Connection = connection;
                     command1.CommandType = CommandType.Text;
-                    command1.CommandText = deleteorderlineQuery;
+                    command1.CommandText = updateorderlineQuery;
                     command1.Parameters.AddWithValue("@seq_no", seq_no);
                     command1.Parameters.AddWithValue("@customer_id", customer_id);
                     i = command1.ExecuteNonQuery();
@@ -233,9 +233,9 @@ namespace DrariVan.Services
                         DataTable dtlist = dv.ToTable(true, "order_id");
                         foreach (DataRow dr in dtlist.Rows)
                         {
-                            string msales_order_id = Convert.ToString(dr["order_id"]);
+                            string order_id = Convert.ToString(dr["order_id"]);
 
-                            string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + msales_order_id ?? "";
+                            string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + order_id ?? "";
                             Uri siteUri = new Uri(webSite);
                             WebClient wc = new WebClient();
 
@@ -263,46 +263,46 @@ namespace DrariVan.Services
                 sortColumn = "";
             }
             int rows = Convert.ToInt32(length);
-            int s = 0;
+            int totalRecords = 0;
             int skip = Convert.ToInt32(start);
-            List<OrdersModels> PendingOrdersList = new List<OrdersModels>();
+            List<OrdersModels> OutofStockOrdersList = new List<OrdersModels>();
             try
             {
-                if (PendingOrdersList.Count == 0)
+                if (OutofStockOrdersList.Count == 0)
                 {
-                    string PendingOrdersselectQuery = string.Empty;
-                    PendingOrdersselectQuery += " select yshiocl_order_id as order_id, yshiocl_created_date as created_date, yshiocl_alias as pipcode, yshiocl_product_description as product_description, yshiocl_qty_requested as qty_requested, ";
-                    PendingOrdersselectQuery += " yshiocl_qty_received as qty_received, 'Completed' as status from `jaltavo-yshi-data`.yshio_out_stock_lines where yshiocl_customer_id = @customer_id order by yshiocl_created_date desc ";
+                    string OutofStockOrdersselectQuery = string.Empty;
+                    OutofStockOrdersselectQuery += " select yshiocl_order_id as order_id, yshiocl_created_date as created_date, yshiocl_alias as pipcode, yshiocl_product_description as product_description, yshiocl_qty_requested as qty_requested, ";
+                    OutofStockOrdersselectQuery += " yshiocl_qty_received as qty_received, 'Completed' as status from `jaltavo-yshi-data`.yshio_out_stock_lines where yshiocl_customer_id = @customer_id order by yshiocl_created_date desc ";
 
                     DataTable OutofStockOrdersdt = new DataTable();
                     using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                     {
                         conn.Open();
-                        using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
+                        using (MySqlDataAdapter da = new MySqlDataAdapter(OutofStockOrdersselectQuery, conn))
                         {
                             da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
                             await da.FillAsync(OutofStockOrdersdt);
                         }
                         int cnt = OutofStockOrdersdt.Rows.Count;
-                        s = cnt;
+                        totalRecords = cnt;
                         if (cnt > 0)
                         {
-                            PendingOrdersList = GetOutofStockOrdersDt2List(OutofStockOrdersdt, skip, rows, sortColumn, sortColumnDirection);
+                            OutofStockOrdersList = GetOutofStockOrdersDt2List(OutofStockOrdersdt, skip, rows, sortColumn, sortColumnDirection);
                         }
                         conn.Close();
                     }
                 }
-                if(PendingOrdersList.Count > 0)
+                if(OutofStockOrdersList.Count > 0)
                 {
-                    PendingOrdersList[0].recordsTotal = s;
-                    PendingOrdersList[0].recordsFiltered = s;
+                    OutofStockOrdersList[0].recordsTotal = totalRecords;
+                    OutofStockOrdersList[0].recordsFiltered = totalRecords;
                 }
             }
             catch (Exception ex)
             {
                 ErrorLog.LogErrorToLogFile(_env, "BindOutofStockOrders()", ex.ToString());
             }
-            return PendingOrdersList;
+            return OutofStockOrdersList;
         }
 
         private List<OrdersModels> GetOutofStockOrdersDt2List(DataTable dt, int skip, int rows, string sortColumn, string sortColumnDirection)
@@ -385,11 +385,11 @@ namespace DrariVan.Services
                 using (MySqlConnection connection = new MySqlConnection(LogicProcessorNode))
                 {
                     connection.Open();
-                    string deleteorderlineQuery = " update `jaltavo-yshi-data`.yshio_out_stock_lines set yshiocl_qty_requested = " + Convert.ToInt32(required_qty) + " where yshiocl_customer_id = @customer_id and yshiocl_alias = @alias ";
+                    string updateorderlineQuery = " update `jaltavo-yshi-data`.yshio_out_stock_lines set yshiocl_qty_requested = " + Convert.ToInt32(required_qty) + " where yshiocl_customer_id = @customer_id and yshiocl_alias = @alias ";
                     MySqlCommand command1 = new MySqlCommand();
                     command1.Connection = connection;
                     command1.CommandType = CommandType.Text;
-                    command1.CommandText = deleteorderlineQuery;
+                    command1.CommandText = updateorderlineQuery;
                     command1.Parameters.AddWithValue("@customer_id", customer_id ?? "");
                     command1.Parameters.AddWithValue("@alias", Pipcode ?? "");
                     i = command1.ExecuteNonQuery();
@@ -511,42 +511,42 @@ namespace DrariVan.Services
                 sortColumn = "";
             }
             int rows = Convert.ToInt32(length);
-            int s = 0;
+            int totalRecords = 0;
             int skip = Convert.ToInt32(start);
             List<BlockLines> BlockLineList = new List<BlockLines>();
             try
             {
                 if (BlockLineList.Count == 0)
                 {
-                    string PendingOrdersselectQuery = string.Empty;
-                    PendingOrdersselectQuery += " select orr_order_id as order_id, orr_created_date as order_date, yshiobl_product_alias as pipcode, yshiobl_product_description as product_description,  ";
-                    PendingOrdersselectQuery += "  orr_qty_requested as required_qty, orr_supplier_comments as supplier_comments from `jaltavo-yshi-data`.yshio_blocked_lines, ";
-                    PendingOrdersselectQuery += "  `jaltavo-node-ops-data`.order_records where yshiobl_yshiph_id = orr_product_id and  ";
-                    PendingOrdersselectQuery += " yshiobl_order_id = orr_order_id and yshiobl_created_date > now() - interval 30 day and ";
-                    PendingOrdersselectQuery += " orr_supplier = 'Block' and orr_qty_confirmed > 0 and orr_customer_id = @customer_id order by yshiobl_created_date desc ";
+                    string BlockLinesselectQuery = string.Empty;
+                    BlockLinesselectQuery += " select orr_order_id as order_id, orr_created_date as order_date, yshiobl_product_alias as pipcode, yshiobl_product_description as product_description,  ";
+                    BlockLinesselectQuery += "  orr_qty_requested as required_qty, orr_supplier_comments as supplier_comments from `jaltavo-yshi-data`.yshio_blocked_lines, ";
+                    BlockLinesselectQuery += "  `jaltavo-node-ops-data`.order_records where yshiobl_yshiph_id = orr_product_id and  ";
+                    BlockLinesselectQuery += " yshiobl_order_id = orr_order_id and yshiobl_created_date > now() - interval 30 day and ";
+                    BlockLinesselectQuery += " orr_supplier = 'Block' and orr_qty_confirmed > 0 and orr_customer_id = @customer_id order by yshiobl_created_date desc ";
 
-                    DataTable PendingOrdersdt = new DataTable();
+                    DataTable BlockLinesdt = new DataTable();
                     using (MySqlConnection conn = new MySqlConnection(LogicProcessorNode))
                     {
                         conn.Open();
-                        using (MySqlDataAdapter da = new MySqlDataAdapter(PendingOrdersselectQuery, conn))
+                        using (MySqlDataAdapter da = new MySqlDataAdapter(BlockLinesselectQuery, conn))
                         {
                             da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id ?? "");
-                            await da.FillAsync(PendingOrdersdt);
+                            await da.FillAsync(BlockLinesdt);
                         }
-                        int cnt = PendingOrdersdt.Rows.Count;
-                        s = cnt;
+                        int cnt = BlockLinesdt.Rows.Count;
+                        totalRecords = cnt;
                         if (cnt > 0)
                         {
-                            BlockLineList = GetBlockDt2List(PendingOrdersdt, skip, rows, sortColumn, sortColumnDirection);
+                            BlockLineList = GetBlockDt2List(BlockLinesdt, skip, rows, sortColumn, sortColumnDirection);
                         }
                         conn.Close();
                     }
                 }
                 if (BlockLineList.Count > 0)
                 {
-                    BlockLineList[0].recordsTotal = s;
-                    BlockLineList[0].recordsFiltered = s;
+                    BlockLineList[0].recordsTotal = totalRecords;
+                    BlockLineList[0].recordsFiltered = totalRecords;
                 }
             }
             catch (Exception ex)
