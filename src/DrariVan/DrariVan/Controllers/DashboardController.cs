@@ -21,12 +21,9 @@ namespace DrariVan.Controllers
         [HttpGet("GetMonthlyAmchart")]
         public async Task<ActionResult<List<GraphModels>>> GetMonthlyAmchart(string customer_id)
         {
-            List<GraphModels> purchaseOrderResult = new List<GraphModels>();
             try
             {
-                List<GraphModels> Result = await dashboardServices_.GetMonthlyAmchart(customer_id);
-                purchaseOrderResult = Result;
-                return purchaseOrderResult;
+                return await dashboardServices_.GetMonthlyAmchart(customer_id);
             }
             catch (Exception)
             {
@@ -38,12 +35,9 @@ namespace DrariVan.Controllers
         [HttpGet("CountTotalRecord")]
         public async Task<ActionResult<DashboardCount>> CountTotalRecord(string customer_id)
         {
-            DashboardCount Result = new DashboardCount();
             try
             {
-                DashboardCount res = await dashboardServices_.CountTotalRecord(customer_id);
-                Result = res;
-                return Result;
+                return await dashboardServices_.CountTotalRecord(customer_id);
             }
             catch (Exception)
             {

@@ -21,12 +21,9 @@ namespace DrariVan.Controllers
         [HttpGet("FirstGoodsInOrders")]
         public async Task<ActionResult<List<OrdersModels>>> FirstGoodsInOrders(string start, string length, string StartDate, string EndDate, string SearchText, string sortColumn, string sortColumnDirection, string customer_id)
         {
-            List<OrdersModels> objResult = new List<OrdersModels>();
             try
             {
-                List<OrdersModels> l_Result = await goodsinServices_.FirstGoodsInOrders(start, length, StartDate, EndDate, SearchText, sortColumn, sortColumnDirection, customer_id);
-                objResult = l_Result;
-                return objResult;
+                return await goodsinServices_.FirstGoodsInOrders(start, length, StartDate, EndDate, SearchText, sortColumn, sortColumnDirection, customer_id);
             }
             catch (Exception)
             {
@@ -38,12 +35,9 @@ namespace DrariVan.Controllers
         [HttpGet("GetGoodsIn")]
         public async Task<ActionResult<List<GoodsInModels>>> GetGoodsIn(string start, string length, string Order_id, string sortColumn, string sortColumnDirection)
         {
-            List<GoodsInModels> objResult = new List<GoodsInModels>();
             try
             {
-                List<GoodsInModels> l_Result = await goodsinServices_.GetGoodsInFromLogicProcessor(start, length, Order_id, sortColumn, sortColumnDirection);
-                objResult = l_Result;
-                return objResult;
+                return await goodsinServices_.GetGoodsInFromLogicProcessor(start, length, Order_id, sortColumn, sortColumnDirection);
             }
             catch (Exception)
             {
@@ -55,12 +49,9 @@ namespace DrariVan.Controllers
         [HttpGet("GetOrdersHistory")]
         public async Task<ActionResult<List<GoodsInModels>>> GetOrdersHistory(string start, string length, string Order_id, string Product_Id, string Order_Seq, string sortColumn, string sortColumnDirection)
         {
-            List<GoodsInModels> objResult = new List<GoodsInModels>();
             try
             {
-                List<GoodsInModels> l_Result = await goodsinServices_.GetOrdersHistory(start, length, Order_id, Product_Id, Order_Seq, sortColumn, sortColumnDirection);
-                objResult = l_Result;
-                return objResult;
+                return await goodsinServices_.GetOrdersHistory(start, length, Order_id, Product_Id, Order_Seq, sortColumn, sortColumnDirection);
             }
             catch (Exception)
             {
@@ -72,11 +63,9 @@ namespace DrariVan.Controllers
         [HttpGet("Uploadfiles")]
         public ActionResult<List<SendEmailNotification>> Uploadfiles(string Type, string FilePath)
         {
-            List<SendEmailNotification> Loutput = new List<SendEmailNotification>();
             try
             {
-                Loutput = goodsinServices_.Uploadfiles(Type, FilePath);
-                return Loutput;
+                return goodsinServices_.Uploadfiles(Type, FilePath);
             }
             catch (Exception)
             {

@@ -21,12 +21,9 @@ namespace DrariVan.Controllers
         [HttpGet("BindPendingOrders")]
         public async Task<ActionResult<List<OrdersModels>>> BindPendingOrders(string start, string length, string StartDate, string EndDate, string sortColumn, string sortColumnDirection, string customer_id)
         {
-            List<OrdersModels> l_output = new List<OrdersModels>();
             try
             {
-                List<OrdersModels> l_result = await orderpadServices_.BindPendingOrders(start, length, StartDate, EndDate, sortColumn, sortColumnDirection, customer_id);
-                l_output = l_result;
-                return l_output;
+                return await orderpadServices_.BindPendingOrders(start, length, StartDate, EndDate, sortColumn, sortColumnDirection, customer_id);
             }
             catch (Exception)
             {
@@ -38,11 +35,9 @@ namespace DrariVan.Controllers
         [HttpGet("UpdateOrderLine")]
         public int UpdateOrderLine(string Seq_no,string Required_qty,string customer_id)
         {
-            int opResult = 0;
             try
             {
-                opResult = orderpadServices_.UpdateOrderLine(Seq_no, Required_qty, customer_id);
-                return opResult;
+                return orderpadServices_.UpdateOrderLine(Seq_no, Required_qty, customer_id);
             }
             catch (Exception)
             {
@@ -54,11 +49,9 @@ namespace DrariVan.Controllers
         [HttpGet("Deleteorderline")]
         public int Deleteorderline(string Seq_no)
         {
-            int opResult = 0;
             try
             {
-                opResult = orderpadServices_.Deleteorderline(Seq_no);
-                return opResult;
+                return orderpadServices_.Deleteorderline(Seq_no);
             }
             catch (Exception)
             {
@@ -70,11 +63,9 @@ namespace DrariVan.Controllers
         [HttpGet("SubmitOrder")]
         public int SubmitOrder(string customer_id)
         {
-            int opResult = 0;
             try
             {
-                opResult = orderpadServices_.SubmitOrder(customer_id);
-                return opResult;
+                return orderpadServices_.SubmitOrder(customer_id);
             }
             catch (Exception)
             {
@@ -86,12 +77,9 @@ namespace DrariVan.Controllers
         [HttpGet("BindOutofStockOrders")]
         public async Task<ActionResult<List<OrdersModels>>> BindOutofStockOrders(string start, string length, string sortColumn, string sortColumnDirection, string customer_id)
         {
-            List<OrdersModels> objResult = new List<OrdersModels>();
             try
             {
-                List<OrdersModels> l_Result = await orderpadServices_.BindOutofStockOrders(start, length, sortColumn, sortColumnDirection, customer_id);
-                objResult = l_Result;
-                return objResult;
+                return await orderpadServices_.BindOutofStockOrders(start, length, sortColumn, sortColumnDirection, customer_id);
             }
             catch (Exception)
             {
@@ -103,11 +91,9 @@ namespace DrariVan.Controllers
         [HttpGet("DeleteOutofstockOrderLines")]
         public int DeleteOutofstockOrderLines(string alias,string customer_id)
         {
-            int opResult = 0;
             try
             {
-                opResult = orderpadServices_.DeleteOutofstockOrderLines(alias, customer_id);
-                return opResult;
+                return orderpadServices_.DeleteOutofstockOrderLines(alias, customer_id);
             }
             catch (Exception)
             {
@@ -119,11 +105,9 @@ namespace DrariVan.Controllers
         [HttpGet("UpdateOutOfStockOrderLine")]
         public int UpdateOutOfStockOrderLine(string Pipcode, string Required_qty, string customer_id)
         {
-            int opResult = 0;
             try
             {
-                opResult = orderpadServices_.UpdateOutOfStockOrderLine(Pipcode, Required_qty, customer_id);
-                return opResult;
+                return orderpadServices_.UpdateOutOfStockOrderLine(Pipcode, Required_qty, customer_id);
             }
             catch (Exception)
             {
@@ -151,12 +135,9 @@ namespace DrariVan.Controllers
         [HttpGet("BlockLines")]
         public async Task<ActionResult<List<BlockLines>>> BlockLines(string start, string length, string sortColumn, string sortColumnDirection, string customer_id)
         {
-            List<BlockLines> objResult = new List<BlockLines>();
             try
             {
-                List<BlockLines> l_result = await orderpadServices_.BlockLines(start, length, sortColumn, sortColumnDirection, customer_id);
-                objResult = l_result;
-                return objResult;
+                return await orderpadServices_.BlockLines(start, length, sortColumn, sortColumnDirection, customer_id);
             }
             catch (Exception)
             {
