@@ -81,7 +81,7 @@ namespace DrariVan.Services
                 using (SmtpClient smtp = new SmtpClient())
                 {
                     smtp.Credentials = new NetworkCredential(E_Username, E_Password);
-                    smtp.Host = Convert.ToString(E_Host);
+                    smtp.Host = E_Host;
                     smtp.Port = Convert.ToInt32(E_Port);
                     smtp.EnableSsl = true;
                     smtp.Send(mail);

@@ -82,9 +82,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@dateTo", dateTo);
                             da.SelectCommand.Parameters.AddWithValue("@SearchText", SearchText);
                             await da.FillAsync(node1dt);
-                            int count = node1dt.Rows.Count;
-                            totalRecords = count;
-                            if (count > 0)
+                            totalRecords = node1dt.Rows.Count;
+                            if (totalRecords > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
                             }
@@ -122,9 +121,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@dateTo", dateTo);
                             da.SelectCommand.Parameters.AddWithValue("@OrderStatus", OrderStatus);
                             await da.FillAsync(node1dt);
-                            int count = node1dt.Rows.Count;
-                            totalRecords = count;
-                            if (count > 0)
+                            totalRecords = node1dt.Rows.Count;
+                            if (totalRecords > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
                             }
@@ -153,9 +151,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@dateFrom", dateFrom);
                             da.SelectCommand.Parameters.AddWithValue("@dateTo", dateTo);
                             await da.FillAsync(node1dt);
-                            int count = node1dt.Rows.Count;
-                            totalRecords = count;
-                            if (count > 0)
+                            totalRecords = node1dt.Rows.Count;
+                            if (totalRecords > 0)
                             {
                                 goodsin = GetOrdersDt2List(node1dt, skip, rows, sortColumn, sortColumnDirection);
                             }
@@ -277,7 +274,7 @@ namespace DrariVan.Services
                             dt1.TableName = "Blocked";
                             await da.FillAsync(dt1);
                             DataTable dtCloned = dt1.Clone();
-                            dtCloned.Columns[5].DataType = typeof(Int32);
+                            dtCloned.Columns["qty_confirmed"].DataType = typeof(Int32);
                             foreach (DataRow dr in dt1.Rows)
                             {
                                 dtCloned.ImportRow(dr);
@@ -366,7 +363,6 @@ namespace DrariVan.Services
                     {
                         node.Open();
                         FinalDT.TableName = "FinalDT";
-                        int i = 0;
                         MySqlDataAdapter da;
                         using (da = new MySqlDataAdapter(Query, node))
                         {
@@ -440,9 +436,7 @@ namespace DrariVan.Services
             List<SendEmailNotification> sendEmailNotifications = new List<SendEmailNotification>();
             try
             {
-                string usersList = string.Empty;
                 string email = string.Empty;
-                string fname = string.Empty;
                 using (MySqlConnection node = new MySqlConnection(LogicProcessorNode))
                 {
                     node.Open();
@@ -461,9 +455,8 @@ namespace DrariVan.Services
                         }
                         node.Close();
                     }
-                    string Toemail = email;
                     MailMessage mail = new MailMessage();
-                    mail.To.Add(Toemail);
+                    mail.To.Add(email);
                     mail.Bcc.Add("archive@mailhost.example");
                     mail.From = new MailAddress(EmailFrom, "PRIVAREL Service", System.Text.Encoding.UTF8);
                     mail.IsBodyHtml = true;
@@ -474,8 +467,7 @@ namespace DrariVan.Services
                     if (!String.IsNullOrEmpty(filePath))
                     {
                         //Create  the new attachment and add it to the message
-                        System.Net.Mail.Attachment attachment;
-                        attachment = new System.Net.Mail.Attachment(filePath);
+                        Attachment attachment = new Attachment(filePath);
                         mail.Attachments.Add(attachment);
                     }
                     StringBuilder sb = new StringBuilder();
@@ -492,7 +484,7 @@ namespace DrariVan.Services
                     var smtp = new SmtpClient();
 
                     smtp.Credentials = new NetworkCredential(E_Username, E_Password);
-                    smtp.Host = Convert.ToString(E_Host);
+                    smtp.Host = E_Host;
                     smtp.Port = Convert.ToInt32(E_Port);
                     smtp.EnableSsl = true;
 

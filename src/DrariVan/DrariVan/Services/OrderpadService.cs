@@ -82,9 +82,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@End", End);
                             await da.FillAsync(PendingOrdersdt);
                         }
-                        int cnt = PendingOrdersdt.Rows.Count;
-                        totalRecords = cnt;
-                        if (cnt > 0)
+                        totalRecords = PendingOrdersdt.Rows.Count;
+                        if (totalRecords > 0)
                         {
                             PendingOrdersList = GetOrdersDt2List(PendingOrdersdt, skip, rows, sortColumn, sortColumnDirection);
                         }
@@ -235,7 +234,7 @@ namespace DrariVan.Services
                         {
                             string order_id = Convert.ToString(dr["order_id"]);
 
-                            string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + order_id ?? "";
+                            string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + order_id;
                             Uri siteUri = new Uri(webSite);
                             WebClient wc = new WebClient();
 
@@ -283,9 +282,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id);
                             await da.FillAsync(OutofStockOrdersdt);
                         }
-                        int cnt = OutofStockOrdersdt.Rows.Count;
-                        totalRecords = cnt;
-                        if (cnt > 0)
+                        totalRecords = OutofStockOrdersdt.Rows.Count;
+                        if (totalRecords > 0)
                         {
                             OutofStockOrdersList = GetOutofStockOrdersDt2List(OutofStockOrdersdt, skip, rows, sortColumn, sortColumnDirection);
                         }
@@ -448,12 +446,7 @@ namespace DrariVan.Services
                     if (OutofStockOrdersdt.Rows.Count > 0)
                     {
 
-                        List<pipModel> ordersList = new List<pipModel>();
-                        ordersList = GetNewOrdersDt2List(OutofStockOrdersdt);
-
-                        order_details_head json_NewOrderlines = new order_details_head();
-                        json_NewOrderlines.customer_id = models.customer_id;
-                        json_NewOrderlines.line = ordersList;
+                        List<pipModel> ordersList = GetNewOrdersDt2List(OutofStockOrdersdt);
 
                         string json = JsonConvert.SerializeObject(ordersList);
 
@@ -461,13 +454,13 @@ namespace DrariVan.Services
                         HttpClient Client = new HttpClient();
                         Client.BaseAddress = new Uri(APIString);
 
-                        Client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("applicaton/json"));
+                        Client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                         Client.DefaultRequestHeaders.Accept.Clear();
                         HttpResponseMessage Res = await Client.GetAsync("SOAP/index_privarel_order.php?customer_id=" + models.customer_id + "&line=" + json + "");
                         if (Res.IsSuccessStatusCode)
                         {
-                            var A1Response = Res.Content.ReadAsStringAsync().Result;
-                            if (A1Response.Contains("SUCCESS"))
+                            string response = await Res.Content.ReadAsStringAsync();
+                            if (response.Contains("SUCCESS"))
                             {
                                 Result.Sendingflag = "Yes"; //New orders Added Successfully
                             }
@@ -534,9 +527,8 @@ namespace DrariVan.Services
                             da.SelectCommand.Parameters.AddWithValue("@customer_id", customer_id ?? "");
                             await da.FillAsync(BlockLinesdt);
                         }
-                        int cnt = BlockLinesdt.Rows.Count;
-                        totalRecords = cnt;
-                        if (cnt > 0)
+                        totalRecords = BlockLinesdt.Rows.Count;
+                        if (totalRecords > 0)
                         {
                             BlockLineList = GetBlockDt2List(BlockLinesdt, skip, rows, sortColumn, sortColumnDirection);
                         }

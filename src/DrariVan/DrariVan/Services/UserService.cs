@@ -3,6 +3,7 @@ using Microsoft.Extensions.Options;
 using MySql.Data.MySqlClient;
 using DrariVan.Models;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Net;
 using System.Net.Mail;
@@ -185,16 +186,15 @@ namespace DrariVan.Services
 
         }
 
-        public System.Collections.Generic.List<DrariVan.Models.SendEmailNotification> email_password(string Password, string email)
+        public List<SendEmailNotification> email_password(string Password, string email)
         {
 
-            System.Collections.Generic.List<DrariVan.Models.SendEmailNotification> List_objectResult = new System.Collections.Generic.List<SendEmailNotification>();
+            List<SendEmailNotification> List_objectResult = new List<SendEmailNotification>();
 
             try
             {
-                string recepientEmail = email;
                 MailMessage mail = new MailMessage();
-                mail.To.Add(recepientEmail);
+                mail.To.Add(email);
                 mail.From = new MailAddress(EmailFrom, "PRIVAREL Service", System.Text.Encoding.UTF8);
                 mail.IsBodyHtml = true;
                 mail.Subject = "PRIVAREL Forget Password";
@@ -211,7 +211,7 @@ namespace DrariVan.Services
                 mail.Priority = MailPriority.High;
                 SmtpClient client = new SmtpClient();
                 client.Credentials = new System.Net.NetworkCredential(E_Username, E_Password);
-                client.Host = Convert.ToString(E_Host);
+                client.Host = E_Host;
                 client.Port = Convert.ToInt32(E_Port);
                 client.EnableSsl = true;
                 client.Send(mail);
