@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DrariVan.Models;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
@@ -68,6 +69,21 @@ namespace DrariVan.Tests
             Assert.Equal(HttpStatusCode.NotFound, wrongEmail.StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, wrongUser.StatusCode);
             Assert.Equal(customer, (await Login(user, "secret")).customer_id);
+        }
+
+        [Fact]
+        public async Task LoginAndForgetPassword_DatabaseOrMailServerDown_AreErrorsAndKeepThePassword()
+        {
+            Assert.Equal(HttpStatusCode.NotFound, await Outage("ConnectionStrings:LogicProcessorNode", "server=localhost;port=1", $"api/User/UserLogin?Username={user}&Password=secret"));
+            Assert.Equal(HttpStatusCode.NotFound, await Outage("Email_Configuration:Port", "1", $"api/User/ForgetPassword?username={user}&email={email}"));
+            Assert.Equal(customer, (await Login(user, "secret")).customer_id);
+        }
+
+        // The status of a call to the API with one setting pointing where nothing listens
+        private async Task<HttpStatusCode> Outage(string setting, string value, string url)
+        {
+            using var broken = api.WithWebHostBuilder(b => b.UseSetting(setting, value));
+            return (await broken.CreateClient().GetAsync(url)).StatusCode;
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace DrariVan.Controllers
             }
             catch (Exception)
             {
-                return Result;
+                return NotFound();
             }
         }
     }

@@ -28,6 +28,7 @@ namespace DrariVan.Controllers
             }
             catch (Exception)
             {
+                return NotFound();
             }
             return Result;
         }

@@ -8,7 +8,7 @@ namespace DrariVan.Models
         {
             var escapedArgs = cmd.Replace("\"", "\\\"");
 
-            var process = new Process()
+            using var process = new Process()
             {
                 StartInfo = new ProcessStartInfo
                 {

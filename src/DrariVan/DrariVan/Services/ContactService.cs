@@ -56,7 +56,7 @@ namespace DrariVan.Services
                     }
                     node.Close();
                 }
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.To.Add(email);
                 mail.From = new MailAddress(EmailFrom, "PRIVAREL Service", Encoding.UTF8);
                 mail.Subject = " PRIVAREL - Contact Request - " + contact_querytype;

@@ -56,8 +56,8 @@ namespace DrariVan.Services
             try
             {
                 string GraphQuery = string.Empty;
-                GraphQuery += " select date_format(oo.yshiooo_created_date, '%Y-%m') as created_date, sum(ph.yshiph_product_type = 'Generic') as generic_product, ";
-                GraphQuery += " sum(ph.yshiph_product_type = 'PI') as pi_product, sum(ifnull(ph.yshiph_product_type, '') not in ('Generic', 'PI')) as other_product, count(*) as totalProduct " + SubmittedOrders;
+                GraphQuery += " select date_format(oo.yshiooo_created_date, '%Y-%m') as created_date, sum(ph.yshiph_product_type <=> 'Generic') as generic_product, ";
+                GraphQuery += " sum(ph.yshiph_product_type <=> 'PI') as pi_product, sum(ifnull(ph.yshiph_product_type, '') not in ('Generic', 'PI')) as other_product, count(*) as totalProduct " + SubmittedOrders;
                 GraphQuery += " join `jaltavo-yshi-data`.yshio_order_request_lines orl on orl.yshioorl_yshioor_seqno = orq.yshioor_seqno ";
                 GraphQuery += " join `jaltavo-yshi-data`.yshid_product_headers ph on orl.yshioorl_yshiph_seqno = ph.yshiph_seqno " + Submitted;
                 GraphQuery += " and oo.yshiooo_created_date >= date_format(curdate() - interval 11 month, '%Y-%m-01') group by 1 order by 1 ";

@@ -455,7 +455,7 @@ namespace DrariVan.Services
                         }
                         node.Close();
                     }
-                    MailMessage mail = new MailMessage();
+                    using MailMessage mail = new MailMessage();
                     mail.To.Add(email);
                     mail.Bcc.Add("archive@mailhost.example");
                     mail.From = new MailAddress(EmailFrom, "PRIVAREL Service", System.Text.Encoding.UTF8);
@@ -481,7 +481,7 @@ namespace DrariVan.Services
                     mail.Body = sb.ToString();
                     mail.BodyEncoding = Encoding.UTF8;
                     mail.Priority = MailPriority.High;
-                    var smtp = new SmtpClient();
+                    using var smtp = new SmtpClient();
 
                     smtp.Credentials = new NetworkCredential(E_Username, E_Password);
                     smtp.Host = E_Host;

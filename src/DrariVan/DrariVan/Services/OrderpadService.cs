@@ -236,7 +236,7 @@ namespace DrariVan.Services
 
                             string webSite = APIString + "SOAP/orderNo_cascade.php?ORDER_NO=" + order_id;
                             Uri siteUri = new Uri(webSite);
-                            WebClient wc = new WebClient();
+                            using WebClient wc = new WebClient();
 
                             var r = wc.DownloadString(siteUri);
                             if (r != null)
@@ -451,7 +451,7 @@ namespace DrariVan.Services
                         string json = JsonConvert.SerializeObject(ordersList);
 
                         //Passing service base url  
-                        HttpClient Client = new HttpClient();
+                        using HttpClient Client = new HttpClient();
                         Client.BaseAddress = new Uri(APIString);
 
                         Client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));

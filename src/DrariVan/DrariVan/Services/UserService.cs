@@ -103,6 +103,7 @@ namespace DrariVan.Services
             catch(Exception ex)
             {
                 ErrorLog.LogErrorToLogFile(_env, "UserLogin()", ex.ToString());
+                throw;
             }
             return objReturn;
         }
@@ -119,8 +120,10 @@ namespace DrariVan.Services
 
                     strcommand = strcommand + " where yshidcu_user_id =@username and yshidcu_email_id=@email";
                     conn.Open();
+                    using MySqlTransaction transaction = conn.BeginTransaction();
                     MySqlCommand cmd = new MySqlCommand();
                     cmd.Connection = conn;
+                    cmd.Transaction = transaction;
                     cmd.CommandText = strcommand;
                     cmd.Parameters.AddWithValue("@username", username);
                     cmd.Parameters.AddWithValue("@email", email);
@@ -132,6 +135,7 @@ namespace DrariVan.Services
                     if (result > 0)
                     {
                         email_password(newPassword, email);
+                        transaction.Commit();
                         return true;
                     }
                     else
@@ -193,7 +197,7 @@ namespace DrariVan.Services
 
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.To.Add(email);
                 mail.From = new MailAddress(EmailFrom, "PRIVAREL Service", System.Text.Encoding.UTF8);
                 mail.IsBodyHtml = true;
@@ -209,7 +213,7 @@ namespace DrariVan.Services
                 mail.Body = sbMessage.ToString();
                 mail.BodyEncoding = System.Text.Encoding.UTF8;
                 mail.Priority = MailPriority.High;
-                SmtpClient client = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
                 client.Credentials = new System.Net.NetworkCredential(E_Username, E_Password);
                 client.Host = E_Host;
                 client.Port = Convert.ToInt32(E_Port);
@@ -220,6 +224,7 @@ namespace DrariVan.Services
             catch (Exception ex)
             {
                 ErrorLog.LogErrorToLogFile(_env, "email_password()", ex.ToString());
+                throw;
             }
 
             return List_objectResult;
