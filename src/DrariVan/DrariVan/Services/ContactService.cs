@@ -86,7 +86,6 @@ namespace DrariVan.Services
                     smtp.EnableSsl = true;
                     smtp.Send(mail);
                 }
-                mail.Dispose();
                 Result.Sendingflag = "Yes";
             }
             catch (Exception ex)

@@ -489,7 +489,6 @@ namespace DrariVan.Services
                     smtp.EnableSsl = true;
 
                     smtp.Send(mail);
-                    mail.Dispose();
                     SendEmailNotification sendEmailNotification = new SendEmailNotification();
                     sendEmailNotification.Userid = 1;
                     sendEmailNotification.Sendingflag = "Y";

@@ -219,7 +219,6 @@ namespace DrariVan.Services
                 client.Port = Convert.ToInt32(E_Port);
                 client.EnableSsl = true;
                 client.Send(mail);
-                mail.Dispose();
             }
             catch (Exception ex)
             {
